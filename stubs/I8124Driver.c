@@ -73,6 +73,7 @@ static uint32_t addConn(Module *m, uint8_t mac, uint8_t type, uint16_t in, uint1
     return 0;
 }
 static void clear(Module *m) { memset(m->dev, 0, sizeof m->dev); m->nconn = 0; }
+static void stopAll(Module *m) { for (int i = 0; i < 64; i++) m->dev[i].running = 0; }
 static uint32_t start(Module *m, uint8_t mac) {
     ADDED(mac);
     for (int i = 0; i < NNET; i++) if (net[i].mac == mac) return m->dev[mac].running = 1, 0;
@@ -89,7 +90,7 @@ uint32_t I8124_GetDLLVersion(void) { return DLL_VERSION; }
 uint32_t I8124_GetFirmwareVersion(uint8_t slot) { MOD(slot); return FIRMWARE_VERSION; }
 uint32_t I8124_ResetFirmware(uint8_t slot) {
     MOD(slot);
-    for (int i = 0; i < 64; i++) m->dev[i].running = 0;
+    stopAll(m);
     memset(m->resp, 0, sizeof m->resp);
     m->searched = 0;
     return 0;
@@ -117,7 +118,7 @@ uint32_t I8124_StartAllDevice(uint8_t slot) {
     }
     return first;
 }
-uint32_t I8124_StopAllDevice(uint8_t slot) { MOD(slot); for (int i = 0; i < 64; i++) m->dev[i].running = 0; return 0; }
+uint32_t I8124_StopAllDevice(uint8_t slot) { MOD(slot); stopAll(m); return 0; }
 
 uint32_t I8124_AddDevice(uint8_t slot, uint8_t mac, uint16_t epr) { (void)epr; MOD(slot); return addDevice(m, mac); }
 uint32_t I8124_RemoveDevice(uint8_t slot, uint8_t mac) {
@@ -163,8 +164,9 @@ static uint32_t request(Module *m, uint8_t mac, uint8_t kind, uint8_t service, u
     m->resp[mac].kind = kind;
     return 0;
 }
+static uint32_t ready(Module *m, uint8_t mac, uint8_t kind) { return m->resp[mac].kind == kind ? 0 : E_NOTREADY; }
 static uint32_t answer(Module *m, uint8_t mac, uint8_t kind, uint16_t *len, uint8_t *data) {
-    if (m->resp[mac].kind != kind) return E_NOTREADY;
+    if (ready(m, mac, kind)) return E_NOTREADY;
     memcpy(data, m->resp[mac].data, *len = m->resp[mac].len);
     return 0;
 }
@@ -176,7 +178,7 @@ uint32_t I8124_GetAttributeW(uint8_t slot, uint8_t mac, uint16_t cls, uint16_t i
 uint32_t I8124_GetAttribute(uint8_t slot, uint8_t mac, uint8_t cls, uint8_t inst, uint8_t id) {
     return I8124_GetAttributeW(slot, mac, cls, inst, id);
 }
-uint32_t I8124_IsGetAttributeOK(uint8_t slot, uint8_t mac) { MOD(slot); return m->resp[mac].kind == GET ? 0 : E_NOTREADY; }
+uint32_t I8124_IsGetAttributeOK(uint8_t slot, uint8_t mac) { MOD(slot); return ready(m, mac, GET); }
 uint32_t I8124_GetAttributeValue(uint8_t slot, uint8_t mac, uint16_t *len, uint8_t *data) { MOD(slot); return answer(m, mac, GET, len, data); }
 uint32_t I8124_SetAttributeW(uint8_t slot, uint8_t mac, uint16_t cls, uint16_t inst, uint8_t id, uint16_t len, uint8_t *data) {
     MOD(slot);
@@ -185,7 +187,7 @@ uint32_t I8124_SetAttributeW(uint8_t slot, uint8_t mac, uint16_t cls, uint16_t i
 uint32_t I8124_SetAttribute(uint8_t slot, uint8_t mac, uint8_t cls, uint8_t inst, uint8_t id, uint16_t len, uint8_t *data) {
     return I8124_SetAttributeW(slot, mac, cls, inst, id, len, data);
 }
-uint32_t I8124_IsSetAttributeOK(uint8_t slot, uint8_t mac) { MOD(slot); return m->resp[mac].kind == SET ? 0 : E_NOTREADY; }
+uint32_t I8124_IsSetAttributeOK(uint8_t slot, uint8_t mac) { MOD(slot); return ready(m, mac, SET); }
 
 /* DATA holds the attribute ID, then the value to set. */
 uint32_t I8124_SendExplicitMSG_W(uint8_t slot, uint8_t mac, uint8_t service, uint16_t cls, uint16_t inst, uint16_t len, uint8_t *data) {
@@ -195,7 +197,7 @@ uint32_t I8124_SendExplicitMSG_W(uint8_t slot, uint8_t mac, uint8_t service, uin
 uint32_t I8124_SendExplicitMSG(uint8_t slot, uint8_t mac, uint8_t service, uint8_t cls, uint8_t inst, uint16_t len, uint8_t *data) {
     return I8124_SendExplicitMSG_W(slot, mac, service, cls, inst, len, data);
 }
-uint32_t I8124_IsExplicitMSGRespOK(uint8_t slot, uint8_t mac) { MOD(slot); return m->resp[mac].kind == EXPLICIT ? 0 : E_NOTREADY; }
+uint32_t I8124_IsExplicitMSGRespOK(uint8_t slot, uint8_t mac) { MOD(slot); return ready(m, mac, EXPLICIT); }
 uint32_t I8124_GetExplicitMSGRespValue(uint8_t slot, uint8_t mac, uint16_t *len, uint8_t *data) {
     MOD(slot);
     return answer(m, mac, EXPLICIT, len, data);
